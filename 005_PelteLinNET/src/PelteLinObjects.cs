@@ -1139,7 +1139,7 @@ namespace PelteLin.NET
 				{
 					case PelteLinObject.SW_ST_NEW:
                         log.Debug("Object to delete is new...");
-						RemoveAt(obj.Index);
+						Remove(obj);
 						break;
 					
 					case 0:
@@ -1152,7 +1152,7 @@ namespace PelteLin.NET
 						else if (obj.State == PelteLinObject.SW_ST_DELNEW)
 						{
 							log.Debug("Remove deleted object from collection...");
-							RemoveAt(obj.Index);
+							Remove(obj);
 						}
 						break;
 					
