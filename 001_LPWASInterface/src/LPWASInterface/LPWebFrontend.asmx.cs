@@ -653,6 +653,186 @@ namespace LPWASInterface
 
     }
 
+    /// <summary>
+    /// The web front end of one logged-in user, kept in the session ("LPWebFrontend"): the user and
+    /// the users, the projects, the display conversions and the checks that the pages rest on.
+    /// </summary>
+    public class LPWebFrontend
+    {
+        private static ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        public enum LookupType { QuickFind }
+
+        private WebUsers users;
+        private WebProjects webprojects;
+        private DataManipulation datamanipulation;
+        private PelteLinObject oUserLoggedIn;
+        private PelteLinObject oUser4Settings;
+        private bool bIsPasswordRequired;
+
+        /// <summary>
+        /// Reads the users and the projects (the folder of the appSetting "ProjectsFolder") for the
+        /// user given, who must exist.
+        /// </summary>
+        public LPWebFrontend(SJDBProperty dbp, string username)
+        {
+            users = new WebUsers();
+            if (!users.readCollFromDB(dbp, "select * from tblUser order by Username"))
+                throw new PelteLinException("Reading the users failed.");
+            oUserLoggedIn = users.GetByUsername(username);
+            if (oUserLoggedIn == null)
+                throw new PelteLinException("Unknown user " + username);
+            oUser4Settings = oUserLoggedIn;
+            bIsPasswordRequired = oUserLoggedIn.getFieldByName("ChangePassword").AsBoolean;
+            webprojects = new WebProjects(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, System.Configuration.ConfigurationManager.AppSettings["ProjectsFolder"]));
+            datamanipulation = new DataManipulation(this);
+            log.Info("LPWebFrontend for " + username);
+        }
+
+        public PelteLinObject userloggedin
+        {
+            get { return oUserLoggedIn; }
+        }
+
+        /// <summary> the user whose settings the pages show and change </summary>
+        public PelteLinObject user4settings
+        {
+            get { return oUser4Settings; }
+            set { oUser4Settings = value; }
+        }
+
+        public WebUsers Users
+        {
+            get { return users; }
+        }
+
+        public WebProjects projects
+        {
+            get { return webprojects; }
+        }
+
+        public DataManipulation DataManipulation
+        {
+            get { return datamanipulation; }
+        }
+
+        /// <summary> the language (TagName) of the user logged in </summary>
+        public string Language
+        {
+            get { return oUserLoggedIn.getFieldByName("Language").AsString; }
+        }
+
+        /// <summary> true while the user must change the password, as tblUser.ChangePassword was at login </summary>
+        public bool IsPasswordRequired
+        {
+            get { return bIsPasswordRequired; }
+            set { bIsPasswordRequired = value; }
+        }
+
+        public string Version
+        {
+            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
+        }
+
+        /// <summary>
+        /// Fills the list with the projects (value: the description), first an empty entry when asked,
+        /// the project ID beside the description when asked, and selects the user's default project
+        /// when asked. Returns "" or the error text when there is no project.
+        /// </summary>
+        public string FillProjectCombo(DropDownList ddl, bool bWithEmptyEntry, bool bWithProjectID, bool bSelectDefaultProject)
+        {
+            ddl.Items.Clear();
+            if (bWithEmptyEntry)
+                ddl.Items.Add(new ListItem("", ""));
+            foreach (WebProject project in webprojects)
+            {
+                ddl.Items.Add(new ListItem(project.ProjectDescription + (bWithProjectID ? " (" + project.ProjectID + ")" : ""), project.ProjectDescription));
+            }
+            if (webprojects.Count == 0)
+                return LPWASLanguageCollection.getErrorText(Language, "no.projects");
+            WebProject defaultProject = webprojects.getProjectByIdOrDesc(oUserLoggedIn.getFieldByName("DefaultProject").AsString);
+            if (bSelectDefaultProject && defaultProject != null)
+                ddl.SelectedValue = defaultProject.ProjectDescription;
+            return "";
+        }
+
+        /// <summary> Fills the list with the product's own ID and with its modules, as asked (value: the module ID) </summary>
+        public void FillModuleCombo(DropDownList ddl, WebProject project, bool bWithProductID, bool bWithModules)
+        {
+            ddl.Items.Clear();
+            if (project == null)
+                return;
+            foreach (LpWeb.clModule module in project.Modules)
+            {
+                if (module.IsProductId ? bWithProductID : bWithModules)
+                    ddl.Items.Add(new ListItem(module.ModuleNumber + (module.IsProductId ? " - " + module.ModuleName : ""), module.ModuleNumber));
+            }
+        }
+
+        /// <summary> the max tries the project's file gives for the key type; 0 for an unknown project </summary>
+        public int getMaxTries(string projectname, int keytype)
+        {
+            WebProject project = webprojects.getProjectByIdOrDesc(projectname);
+            return project == null ? 0 : project.getMaxTries(keytype);
+        }
+
+        /// <summary> Puts the page's table into its frame </summary>
+        public static void SurroundTable(Control table)
+        {
+            WebDesign.Surround(table, "SurroundTable");
+        }
+
+        /// <summary> the text trimmed and without the characters that IsValidString refuses </summary>
+        public static string ValidateString(string s)
+        {
+            return (s ?? "").Replace("<", "").Replace(">", "").Trim();
+        }
+
+        /// <summary> false for a text with markup characters (&lt; or &gt;) </summary>
+        public static bool IsValidString(string s)
+        {
+            return s != null && s.IndexOfAny(new char[] { '<', '>' }) == -1;
+        }
+
+        public static bool IsEmail(string s)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(s ?? "", @"^[^@\s]+@[^@\s]+\.[^@\s.]+$");
+        }
+
+        /// <summary> plain text as the HTML body of an e-mail </summary>
+        public static string String2EmailBody(string s)
+        {
+            return HttpUtility.HtmlEncode(s ?? "").Replace("\r\n", "\n").Replace("\n", "<br/>");
+        }
+
+        /// <summary> the module ID of a module list entry's text ("MD1" or "ID - product") or value </summary>
+        public static string AcquireModuleID(string entry)
+        {
+            entry = entry ?? "";
+            int pos = entry.IndexOf(" - ");
+            return (pos >= 0 ? entry.Substring(0, pos) : entry).Trim();
+        }
+
+        /// <summary> the text of a licence server's result code, the same for every request type </summary>
+        public static string GetRequestResultString(string code, int requesttype)
+        {
+            string text = LPWASLanguageCollection.getErrorText("", "result." + code);
+            return text == "result." + code ? "Error " + code : text;
+        }
+
+        /// <summary> an inst code is 8 hexadecimal characters </summary>
+        public static bool IsValidInstCode(string code)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(code ?? "", "^[0-9A-Fa-f]{8}$");
+        }
+
+        /// <summary> the customer that the lookup page picked ("id|name"), or "" </summary>
+        public static string HandleCustomerLookupResult(HttpSessionState session)
+        {
+            return session["LookupResult"] as string ?? "";
+        }
+    }
+
 }
 
 namespace LpWeb
