@@ -30,7 +30,7 @@ echo $! > "$RUN/fastcgi.pid"
 
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;
-pid $RUN/nginx.run.pid;
+pid $RUN/nginx-master.run;
 error_log $RUN/nginx-error.log;
 events { worker_connections 64; }
 http {

@@ -462,7 +462,7 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
             lblError.Visible = true;
             bValid = false;
         }
-        else if (Value.ToLower().LastIndexOf(lblUsername.Text.ToLower()) != -1)
+        else if (Value.ToLower().LastIndexOf(lblUsernameTxt.Text.ToLower()) != -1)
         {
             lblError.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 146);
             lblError.Visible = true;

@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using PelteLin.NET;
+using Xunit;
+
+public class SqlServerStandInTests
+{
+    [Fact]
+    public void MonoSqlClientRunsTheCodesStatements()
+    {
+        string name = Db.Unique("sql");
+        Db.User(name, "secret");
+        using (SqlConnection cnn = new SqlConnection(Db.ConnectionString))
+        {
+            cnn.Open();
+            using (SqlDataReader reader = new SqlCommand("select * from tblUser where Username = '" + name + "'", cnn).ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.True(reader.GetInt32(0) > 0);
+                Assert.Equal(name, reader.GetString(1));
+                Assert.True(reader.GetBoolean(reader.GetOrdinal("CreateKeys")));
+                Assert.False(reader.Read());
+            }
+            SqlCommand update = new SqlCommand("UPDATE tblUser set ChangePassword = 0, Password = @Password WHERE Username = @Username", cnn);
+            update.Parameters.AddWithValue("@Password", "X");
+            update.Parameters.AddWithValue("@Username", name);
+            Assert.Equal(1, update.ExecuteNonQuery());
+            SqlCommand select = new SqlCommand("SELECT count(*) FROM tblUser WHERE Username=@Username AND Password=@Password", cnn);
+            select.Parameters.AddWithValue("@Username", name);
+            select.Parameters.AddWithValue("@Password", "X");
+            Assert.Equal(1, (int)select.ExecuteScalar());
+            Assert.Contains("no such table", Assert.Throws<SqlException>(() => new SqlCommand("select * from tblNothing", cnn).ExecuteReader()).Message);
+        }
+    }
+}
+
+public class PelteLinObjectsTests
+{
+    private readonly SJDBProperty dbp = new SJDBProperty("", Db.ConnectionString);
+    private readonly string prefix = Db.Unique("c");
+
+    private PelteLinObjects Customers()
+    {
+        PelteLinObjects coll = new PelteLinObjects(typeof(PelteLinObject));
+        coll.FieldDefs.Tablename = "tblCustomerInfo";
+        coll.FieldDefs.addField("idCustomerInfo", SWDataFieldDefs.DBTYPE_Int, true);
+        coll.FieldDefs.addField("Customername", SWDataFieldDefs.DBTYPE_String, false);
+        foreach (string n in new[] { "a", "b", "c", "d" })
+            Db.Insert("INSERT INTO tblCustomerInfo (Customername) VALUES (@p0)", prefix + n);
+        Assert.True(coll.readCollFromDB(dbp, "select * from tblCustomerInfo where Customername like '" + prefix + "%' order by Customername"));
+        return coll;
+    }
+
+    private List<string> Stored()
+    {
+        List<string> names = new List<string>();
+        using (SqlConnection cnn = new SqlConnection(Db.ConnectionString))
+        {
+            cnn.Open();
+            SqlDataReader reader = new SqlCommand("select Customername from tblCustomerInfo where Customername like '" + prefix + "%' order by Customername", cnn).ExecuteReader();
+            while (reader.Read())
+                names.Add(reader.GetString(0).Substring(prefix.Length));
+        }
+        return names;
+    }
+
+    [Fact]
+    public void ChangedAddedAndDeletedRecordsAreStored()
+    {
+        PelteLinObjects coll = Customers();
+        Assert.Equal(4, coll.Count);
+        ((PelteLinObject)coll[1]).getFieldByName("CUSTOMERNAME").AsString = prefix + "b2";
+        ((PelteLinObject)coll[2]).deleteMe();
+        PelteLinObject added = new PelteLinObject();
+        added.initObject(coll, coll.Count);
+        added.getFieldByName("Customername").AsString = prefix + "e";
+        coll.Add(added);
+
+        Assert.True(coll.storeCollInDB(dbp));
+        Assert.Equal(1, coll.LastIns);
+        Assert.Equal(1, coll.LastUpd);
+        Assert.Equal(1, coll.LastDel);
+        Assert.Equal(4, coll.Count);
+        Assert.Equal(prefix + "e", Db.Scalar("select Customername from tblCustomerInfo where idCustomerInfo = @p0", int.Parse(added.IDString)));
+        Assert.Equal(new List<string> { "a", "b2", "d", "e" }, Stored());
+
+        Assert.True(coll.storeCollInDB(dbp));
+        Assert.Equal(0, coll.LastModified);
+    }
+
+    [Fact]
+    public void FindSkipsDeletedRecords()
+    {
+        PelteLinObjects coll = Customers();
+        PelteLinObject b = (PelteLinObject)coll[1];
+        Assert.Same(b, coll.findObjectByID(b.IDString));
+        Assert.Same(b, coll.findObjectByVal("Customername", prefix + "b"));
+        b.deleteMe();
+        Assert.Equal(PelteLinObject.SW_ST_DELETED, b.State);
+        Assert.Null(coll.findObjectByID(b.IDString));
+        Assert.Null(coll.findObjectByVal("Customername", prefix + "b"));
+        Assert.Equal(3, coll.RealSize);
+    }
+
+    [Fact]
+    public void ReadPagingFromDBReturnsThePageAsked()
+    {
+        PelteLinObjects coll = Customers();
+        Assert.True(coll.readPagingFromDB(dbp, 2, 2, "tblCustomerInfo", "Customername", "where Customername like '" + prefix + "%'"));
+        Assert.Equal(2, coll.Count);
+        Assert.Equal(prefix + "b", ((PelteLinObject)coll[0]).getFieldByName("Customername").AsString);
+        Assert.Equal(prefix + "c", ((PelteLinObject)coll[1]).getFieldByName("Customername").AsString);
+    }
+
+    [Fact]
+    public void DeleteObjectRemovesANewAndAStoredRecordOnly()
+    {
+        PelteLinObjects coll = Customers();
+        PelteLinObject added = new PelteLinObject();
+        added.initObject(coll, 1);
+        coll.Add(added);
+        Assert.True(coll.deleteObject(dbp, added));
+        Assert.Equal(4, coll.Count);
+        Assert.False(coll.Contains(added));
+
+        PelteLinObject c = (PelteLinObject)coll[2];
+        Assert.True(coll.deleteObject(dbp, c));
+        Assert.Equal(3, coll.Count);
+        Assert.False(coll.Contains(c));
+        Assert.Equal(new List<string> { "a", "b", "d" }, Stored());
+    }
+}
