@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
+using System.IO;
 using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Web.Security;
 using Xunit;
@@ -43,12 +42,23 @@ public static class Db
 
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-    /// <summary> Sets an appSetting for the code under test (the collection is read-only for others) </summary>
-    public static void SetAppSetting(string key, string value)
+    /// <summary> Runs the action in an application domain whose configuration file holds the appSettings given </summary>
+    public static void WithAppSettings(CrossAppDomainDelegate action, params string[] settings)
     {
-        NameValueCollection settings = ConfigurationManager.AppSettings;
-        typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
-        settings.Set(key, value);
+        string config = Path.GetTempFileName();
+        string xml = "<configuration><appSettings>";
+        for (int i = 0; i + 1 < settings.Length; i += 2)
+            xml += "<add key=\"" + settings[i] + "\" value=\"" + settings[i + 1] + "\" />";
+        File.WriteAllText(config, xml + "</appSettings></configuration>");
+        AppDomain domain = AppDomain.CreateDomain("settings", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+        try
+        {
+            domain.DoCallBack(action);
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
     }
 }
 
