@@ -72,6 +72,9 @@ public class Browser
 
     public string Get(string page) => Read(client.GetAsync(page).Result);
 
+    /// <summary> Sends a request of the page's script; the page stays the current one </summary>
+    public string Send(HttpRequestMessage request) => client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
+
     /// <summary> Posts the current page's form back with its hidden fields, the fields given, and the control raising the event </summary>
     public string Post(string eventTarget, params string[] fields)
     {

@@ -2,6 +2,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+  <meta charset="utf-8" />
   <title>Back end</title>
   <link rel="stylesheet" type="text/css" href="pagecontent/style.css" />
 </head>

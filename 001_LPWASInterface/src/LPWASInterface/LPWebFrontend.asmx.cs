@@ -813,10 +813,11 @@ namespace LPWASInterface
             return (pos >= 0 ? entry.Substring(0, pos) : entry).Trim();
         }
 
-        /// <summary> the text of a licence server's result code, the same for every request type </summary>
+        /// <summary> the text of a licence server's result code in the language of the session's user, the same for every request type </summary>
         public static string GetRequestResultString(string code, int requesttype)
         {
-            string text = LPWASLanguageCollection.getErrorText("", "result." + code);
+            LPWebFrontend lpwebfrontend = HttpContext.Current == null || HttpContext.Current.Session == null ? null : HttpContext.Current.Session["LPWebFrontend"] as LPWebFrontend;
+            string text = LPWASLanguageCollection.getErrorText(lpwebfrontend == null ? "" : lpwebfrontend.Language, "result." + code);
             return text == "result." + code ? "Error " + code : text;
         }
 
