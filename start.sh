@@ -17,13 +17,17 @@ stop() {
 }
 if [ "$1" = "--stop" ]; then stop; exit 0; fi
 stop
-mkdir -p "$RUN" "$DATA_DIR" web/pagecontent/tmp
+mkdir -p "$RUN" "$DATA_DIR"
 
 dotnet build site/Site.csproj -nologo -v q
 dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 
 dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll 14330 "$DATA_DIR/as3.db" web/App_Data/Schema.sql > "$RUN/sqlserver.log" 2>&1 &
 echo $! > "$RUN/sqlserver.pid"
+for i in $(seq 1 60); do
+  grep -q listening "$RUN/sqlserver.log" && break
+  sleep 1
+done
 
 (cd web && MONO_IOMAP=all exec fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000 /printlog=true) > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
@@ -40,7 +44,7 @@ http {
   server {
     listen 127.0.0.1:8080;
     root $ROOT/web;
-    index Login.aspx;
+    location = / { return 302 /Login.aspx; }
     location ~ ^/(App_Data|bin)/ { deny all; }
     location / {
       include /etc/nginx/fastcgi_params;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.Security;
 using Xunit;
 
@@ -99,9 +101,29 @@ public class WebTests
 
         browser.Post(P + "ddlUsers", P + "ddlUsers", other);
         Assert.EndsWith(other, browser.Text("lblUser"));
+        Assert.Contains("<option selected=\"selected\" value=\"en\">", browser.Html);
         settings[1] = "44";
         browser.Post(P + "lbSave", settings);
         Assert.Equal(44, Db.Scalar("select GridRowCount from tblUser where Username = @p0", other));
+    }
+
+    [Fact]
+    public void CustomizeViewStoresTheFieldsLeftOut()
+    {
+        string name = Db.Unique("u");
+        int id = Db.User(name, "first1");
+        browser.Login(name, "first1");
+        browser.Get("DisplayFields.aspx?idUser=" + id);
+        Assert.Contains("name=\"ctl00$cphMain$cblFields$1\" checked=\"checked\" value=\"Licence ID\"", browser.Html);
+        List<string> shown = new List<string>();
+        foreach (Match m in Regex.Matches(browser.Html, "name=\"(ctl00\\$cphMain\\$cblFields\\$\\d+)\" checked=\"checked\" value=\"([^\"]+)\""))
+        {
+            if (m.Groups[2].Value != "Licence ID")
+                shown.AddRange(new[] { m.Groups[1].Value, m.Groups[2].Value });
+        }
+        browser.Post(P + "lbSave", shown.ToArray());
+        Assert.Equal("The settings were saved.", browser.Text("lblInfo"));
+        Assert.Equal("Licence ID", Db.Scalar("select DisplayFieldsWASRequest from tblUser where idUser = @p0", id));
     }
 
     [Fact]

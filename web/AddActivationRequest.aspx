@@ -31,11 +31,13 @@
   <asp:HiddenField ID="hfRaiseMaxTriesConfirmResult" runat="server" />
   <script type="text/javascript">
     // the licence server found the activation's tries used up: raise them by one and send again, if the user confirms
-    if (document.getElementById('<%= hfRaiseMaxTries.ClientID %>').value == 'true'
-        && confirm(document.getElementById('<%= hfRaiseMaxTriesConfirm.ClientID %>').value)) {
-      document.getElementById('<%= hfRaiseMaxTriesConfirmResult.ClientID %>').value = 'create';
-      document.forms[0].submit();
-    }
+    window.addEventListener('load', function () {
+      if (document.getElementById('<%= hfRaiseMaxTries.ClientID %>').value == 'true'
+          && confirm(document.getElementById('<%= hfRaiseMaxTriesConfirm.ClientID %>').value)) {
+        document.getElementById('<%= hfRaiseMaxTriesConfirmResult.ClientID %>').value = 'create';
+        document.forms[0].submit();
+      }
+    });
     // the customer lookup: Lookup.aspx calls lookupDone when a customer was picked
     function lookupCustomer() {
       AddActivationRequest.PrepareLookup('<%= tbCustomer.ClientID %>');

@@ -13,7 +13,7 @@
     <tr class="RequiredLabelBack"><td><asp:Label ID="LabelRep" runat="server" /></td><td><asp:TextBox ID="TextBoxRepetition" runat="server" TextMode="Password" />
       <asp:RequiredFieldValidator ID="RequiredFieldValidatorRepetition" runat="server" ControlToValidate="TextBoxRepetition" Display="Dynamic" EnableClientScript="false" /></td></tr>
     <tr><td colspan="2"><span class="RequiredLabelBack">&nbsp;&nbsp;&nbsp;</span><asp:Label ID="lblReqInfo" runat="server" /></td></tr>
-    <tr><td colspan="2"><asp:LinkButton ID="lbSave" runat="server" OnClick="lbSave_Click" /> &nbsp; <asp:LinkButton ID="lbCancel" runat="server" CausesValidation="false" OnClick="lbCancel_Click" /> &nbsp; <asp:LinkButton ID="lbLogout" runat="server" CausesValidation="false" OnClick="lbLogout_Click" Text="Log out" /></td></tr>
+    <tr><td colspan="2"><asp:LinkButton ID="lbSave" runat="server" OnClick="lbSave_Click" /> &nbsp; <asp:LinkButton ID="lbCancel" runat="server" CausesValidation="false" OnClick="lbCancel_Click" /> &nbsp; <asp:LinkButton ID="lbLogout" runat="server" CausesValidation="false" OnClick="lbLogout_Click"><%= MKLanguageCollection.LanguageCollection.getTextForID(((LPWASInterface.LPWebFrontend)Session["LPWebFrontend"]).Language, 4) %></asp:LinkButton></td></tr>
     <tr><td colspan="2"><asp:HyperLink ID="hlUserSettings2" runat="server" /> &nbsp; <asp:HyperLink ID="hlCustomizeViewAndModifyScreen" runat="server" /></td></tr>
   </table>
 </asp:Content>

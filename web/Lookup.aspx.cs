@@ -27,7 +27,7 @@ public class Lookup : Page
 			return;
 		}
 		btnFind.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 9);
-		btnSelect.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 481);
+		btnSelect.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 12);
 		if (!IsPostBack)
 			Find();
 	}

@@ -210,7 +210,6 @@ public partial class UserSettings : System.Web.UI.Page
 		if (!IsPostBack)
 		{
 			FillLabels();
-			FillCombos();
 			if (Request.Params["action"] == "manage") 
 			{
 				bManageUser = true;
@@ -222,6 +221,7 @@ public partial class UserSettings : System.Web.UI.Page
 				ddlUsers.Visible = false;
 			}
 			UserId = Request.Params["idUser"];
+			FillCombos();
 			FillControls();
 		}
 	}
@@ -248,6 +248,7 @@ public partial class UserSettings : System.Web.UI.Page
 			lblUser.Text = " " + LanguageCollection.getTextForID(lpwebfrontend.Language, 344) + " " + lpwebfrontend.user4settings.getFieldByName("Username").AsString;
 		else
 			lblUser.Text = "";
+		FillCombos();
 		FillControls();
 	}
 }
