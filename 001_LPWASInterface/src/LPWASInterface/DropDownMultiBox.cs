@@ -67,17 +67,11 @@ namespace LPWASInterface
 			bGenerated = true;
 		}
 
-		protected override void OnPreRender(EventArgs e)
-		{
-			base.OnPreRender(e);
-			if (Page != null)
-				Page.RegisterRequiresPostBack(this);
-		}
-
 		protected override void Render(HtmlTextWriter writer)
 		{
 			if (!bGenerated)
 				return;
+			// posts back under the box's own name, so that LoadPostData takes the values typed in
 			writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" value=\"1\" />");
 			writer.Write("<table id=\"" + ClientID + "\" style=\"" + HttpUtility.HtmlAttributeEncode(sTableStyle) + "\">");
 			writer.Write("<tr><td colspan=\"" + alColumns.Count + "\" style=\"" + HttpUtility.HtmlAttributeEncode(sHeaderStyle) + "\">" + HttpUtility.HtmlEncode(sHeaderText) + "</td></tr>");
