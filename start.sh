@@ -18,16 +18,25 @@ stop() {
 if [ "$1" = "--stop" ]; then stop; exit 0; fi
 stop
 mkdir -p "$RUN" "$DATA_DIR"
+rm -f "$RUN"/*.log
 
 dotnet build site/Site.csproj -nologo -v q
 dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 
 dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll 14330 "$DATA_DIR/as3.db" web/App_Data/Schema.sql > "$RUN/sqlserver.log" 2>&1 &
 echo $! > "$RUN/sqlserver.pid"
-for i in $(seq 1 60); do
-  grep -q listening "$RUN/sqlserver.log" && break
-  sleep 1
-done
+# Waits until the check $2 succeeds, for up to 120 s while the process $3 runs; else stops all that was started and fails.
+wait_for() {
+  for i in $(seq 1 120); do
+    eval "$2" && return 0
+    kill -0 "$(cat "$RUN/$3.pid")" 2>/dev/null || break
+    sleep 1
+  done
+  echo "$1 did not start; see $RUN/*.log" >&2
+  stop
+  exit 1
+}
+wait_for "The SQL Server stand-in" 'grep -q listening "$RUN/sqlserver.log"' sqlserver
 
 (cd web && MONO_IOMAP=all exec fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000 /printlog=true) > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
@@ -58,10 +67,7 @@ CONF
 nginx -c "$RUN/nginx.conf" -p "$RUN" > "$RUN/nginx.log" 2>&1 &
 echo $! > "$RUN/nginx.pid"
 
-for i in $(seq 1 60); do
-  curl -s -o /dev/null http://127.0.0.1:8080/Login.aspx && break
-  sleep 1
-done
+wait_for "The site" 'curl -sf -o /dev/null http://127.0.0.1:8080/Login.aspx' fastcgi
 echo "The site runs at http://127.0.0.1:8080/ (first login: admin / admin)"
 if [ "$1" != "--background" ]; then
   trap stop EXIT

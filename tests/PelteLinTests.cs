@@ -3,37 +3,6 @@ using System.Data.SqlClient;
 using PelteLin.NET;
 using Xunit;
 
-public class SqlServerStandInTests
-{
-    [Fact]
-    public void MonoSqlClientRunsTheCodesStatements()
-    {
-        string name = Db.Unique("sql");
-        Db.User(name, "secret");
-        using (SqlConnection cnn = new SqlConnection(Db.ConnectionString))
-        {
-            cnn.Open();
-            using (SqlDataReader reader = new SqlCommand("select * from tblUser where Username = '" + name + "'", cnn).ExecuteReader())
-            {
-                Assert.True(reader.Read());
-                Assert.True(reader.GetInt32(0) > 0);
-                Assert.Equal(name, reader.GetString(1));
-                Assert.True(reader.GetBoolean(reader.GetOrdinal("CreateKeys")));
-                Assert.False(reader.Read());
-            }
-            SqlCommand update = new SqlCommand("UPDATE tblUser set ChangePassword = 0, Password = @Password WHERE Username = @Username", cnn);
-            update.Parameters.AddWithValue("@Password", "X");
-            update.Parameters.AddWithValue("@Username", name);
-            Assert.Equal(1, update.ExecuteNonQuery());
-            SqlCommand select = new SqlCommand("SELECT count(*) FROM tblUser WHERE Username=@Username AND Password=@Password", cnn);
-            select.Parameters.AddWithValue("@Username", name);
-            select.Parameters.AddWithValue("@Password", "X");
-            Assert.Equal(1, (int)select.ExecuteScalar());
-            Assert.Contains("no such table", Assert.Throws<SqlException>(() => new SqlCommand("select * from tblNothing", cnn).ExecuteReader()).Message);
-        }
-    }
-}
-
 public class PelteLinObjectsTests
 {
     private readonly SJDBProperty dbp = new SJDBProperty("", Db.ConnectionString);

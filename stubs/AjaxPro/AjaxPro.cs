@@ -14,7 +14,7 @@ using System.Web.UI;
 
 namespace AjaxPro
 {
-	public enum HttpSessionStateRequirement { None, Read, ReadWrite }
+	public enum HttpSessionStateRequirement { Read, ReadWrite }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class AjaxMethodAttribute : Attribute
@@ -64,15 +64,9 @@ namespace AjaxPro
 			object[] attrs = method == null ? new object[0] : method.GetCustomAttributes(typeof(AjaxMethodAttribute), true);
 			if (attrs.Length == 0)
 				throw new HttpException(404, "No AjaxMethod of that name");
-			switch (((AjaxMethodAttribute)attrs[0]).Requirement)
-			{
-				case HttpSessionStateRequirement.ReadWrite:
-					return new ReadWriteHandler(type, method);
-				case HttpSessionStateRequirement.Read:
-					return new ReadOnlyHandler(type, method);
-				default:
-					return new AjaxHandler(type, method);
-			}
+			if (((AjaxMethodAttribute)attrs[0]).Requirement == HttpSessionStateRequirement.ReadWrite)
+				return new ReadWriteHandler(type, method);
+			return new ReadOnlyHandler(type, method);
 		}
 
 		public void ReleaseHandler(IHttpHandler handler)
@@ -80,12 +74,12 @@ namespace AjaxPro
 		}
 	}
 
-	public class AjaxHandler : IHttpHandler
+	public abstract class AjaxHandler : IHttpHandler
 	{
 		private readonly Type type;
 		private readonly MethodInfo method;
 
-		public AjaxHandler(Type type, MethodInfo method)
+		protected AjaxHandler(Type type, MethodInfo method)
 		{
 			this.type = type;
 			this.method = method;

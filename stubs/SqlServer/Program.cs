@@ -6,7 +6,6 @@ using Microsoft.Data.Sqlite;
 if (args.Length < 3) { Console.Error.WriteLine("usage: SqlServer <port> <database-file> <schema-file>"); return 2; }
 int port = int.Parse(args[0]);
 string file = Path.GetFullPath(args[1]);
-System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 bool fresh = !File.Exists(file);
 try
 {

@@ -20,9 +20,6 @@ static class Sql
     public static void Register(SqliteConnection c)
     {
         c.CreateFunction("SCOPE_IDENTITY", () => { long id = raw.sqlite3_last_insert_rowid(c.Handle); return id == 0 ? (long?)null : id; });
-        c.CreateFunction("GETDATE", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-        c.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant());
-        c.CreateFunction("LEN", (string s) => s?.TrimEnd(' ').Length);
     }
 }
 
@@ -31,7 +28,6 @@ sealed partial class Session
     enum K { Int, Big, Bit, Flt, Dt, Str }
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     static readonly Regex FirstWord = new(@"^(?:\s+|--[^\n]*\n?|/\*.*?\*/)*(\w+)", RegexOptions.Singleline);
-    static readonly Regex SetStatement = new(@"^(?:\s+|--[^\n]*\n?|/\*.*?\*/)*SET\s[^;\n]*;?", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
     // Runs a batch statement by statement (SQLite's prepare tail splits it); false after a statement failed.
     bool Exec(string sql, Dictionary<string, object> args, W w, bool inProc)
@@ -49,8 +45,6 @@ sealed partial class Session
             {
                 if (rc != 0)
                 {
-                    var m = SetStatement.Match(Encoding.UTF8.GetString(bytes, pos, bytes.Length - pos));
-                    if (m.Success) { pos += Encoding.UTF8.GetByteCount(m.Value); continue; } // T-SQL SET options: accepted, no effect
                     Error(w, raw.sqlite3_errmsg(db.Handle).utf8_to_string());
                     w.Done(doneToken, 2, 0, 0);
                     return false;

@@ -1,7 +1,6 @@
 // A stand-in for Microsoft SQL Server for this project's tests and local runs: it speaks TDS and hands statements to SQLite (here: packets, login, requests).
 using System.Buffers.Binary;
 using System.Net.Sockets;
-using System.Numerics;
 using System.Text;
 using Microsoft.Data.Sqlite;
 
@@ -30,7 +29,6 @@ sealed partial class Session
                     case 0x10: Login(data, w); break;
                     case 0x01: Batch(data, w); break;
                     case 0x03: Rpc(data, w); break;
-                    case 0x0E: Transaction(data, w); break;
                     case 0x06: w.Done(0xFD, 0x20, 0, 0); break;
                     default: Error(w, $"unsupported TDS message type 0x{type:X2}"); w.Done(0xFD, 2, 0, 0); break;
                 }
@@ -153,54 +151,21 @@ sealed partial class Session
         }
     }
 
-    void Transaction(byte[] d, W w)
-    {
-        var r = new R(d) { P = Headers(d) };
-        int kind = r.U16();
-        var id = BitConverter.GetBytes((long)spid);
-        try
-        {
-            switch (kind)
-            {
-                case 5: Run("BEGIN"); w.Tok(0xE3, x => x.B(8).B(8).Raw(id).B(0)); break;
-                case 7: Run("COMMIT"); w.Tok(0xE3, x => x.B(9).B(0).B(8).Raw(id)); break;
-                case 8: if (SQLitePCL.raw.sqlite3_get_autocommit(db.Handle) == 0) Run("ROLLBACK"); w.Tok(0xE3, x => x.B(10).B(0).B(8).Raw(id)); break;
-                default: throw new NotSupportedException($"transaction request {kind} is not supported by this SQL Server stand-in");
-            }
-            w.Done(0xFD, 0, 0, 0);
-        }
-        catch (Exception e) { Error(w, e.Message); w.Done(0xFD, 2, 0, 0); }
-    }
-
-    void Run(string sql) { using var c = db.CreateCommand(); c.CommandText = sql; c.ExecuteNonQuery(); }
-
     static void Error(W w, string msg) =>
         w.Tok(0xAA, x => x.I32(50000).B(1).B(16).UStr(msg).BStr("SqlServerStandIn").BStr("").I32(1));
 
     static readonly DateTime Epoch = new(1900, 1, 1);
     static string Text(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
 
-    // A parameter's TYPE_INFO and value, as SqlClient writes them in an RPC.
+    // A parameter's TYPE_INFO and value, as SqlClient writes them in an RPC for the values that the project
+    // passes: nvarchar (string), intn (int, long), bitn (bool) and datetimen (DateTime).
     static object Param(R r)
     {
         int t = r.U8();
-        switch (t)
-        {
-            case 0x30: return (long)r.U8();
-            case 0x34: return (long)(short)r.U16();
-            case 0x38: return (long)r.I32();
-            case 0x7F: return r.I64();
-            case 0x32: return r.U8() != 0 ? 1L : 0L;
-            case 0x3B: return (double)BitConverter.Int32BitsToSingle(r.I32());
-            case 0x3E: return BitConverter.Int64BitsToDouble(r.I64());
-            case 0x3D: return Text(Epoch.AddDays(r.I32()).AddTicks((long)Math.Round((uint)r.I32() / 0.3) * 10000));
-            case 0x3A: return Text(Epoch.AddDays(r.U16()).AddMinutes(r.U16()));
-        }
-        if (t is 0xE7 or 0xEF or 0xA7 or 0xAF or 0xA5 or 0xAD)
+        if (t == 0xE7)
         {
             int max = r.U16();
-            bool text = t != 0xA5 && t != 0xAD, unicode = t is 0xE7 or 0xEF;
-            if (text) r.Bytes(5);
+            r.Bytes(5);
             byte[] b;
             if (max == 0xFFFF)
             {
@@ -210,26 +175,17 @@ sealed partial class Session
                 b = m.ToArray();
             }
             else { int n = r.U16(); if (n == 0xFFFF) return null; b = r.Bytes(n); }
-            return !text ? b : unicode ? Encoding.Unicode.GetString(b) : Encoding.GetEncoding(1252).GetString(b);
+            return Encoding.Unicode.GetString(b);
         }
-        if (t is 0x6A or 0x6C) { r.U8(); r.U8(); int scale = r.U8(); int n = r.U8(); if (n == 0) return null;
-            int sign = r.U8(); var v = (double)new BigInteger(r.Bytes(n - 1), true) / Math.Pow(10, scale); return sign == 0 ? -v : v; }
-        if (t == 0x2A) { int scale = r.U8(), n = r.U8(); if (n == 0) return null;
-            var tb = new byte[8]; r.Bytes(n - 3).CopyTo(tb, 0); long units = BitConverter.ToInt64(tb);
-            return Text(DateTime.MinValue.AddDays(r.U24()).AddTicks(units * (long)Math.Pow(10, 7 - scale))); }
-        if (t == 0x28) { int n = r.U8(); return n == 0 ? null : DateTime.MinValue.AddDays(r.U24()).ToString("yyyy-MM-dd"); }
-        int len;
-        if (t is 0x26 or 0x68 or 0x6D or 0x6F or 0x24 or 0x6E) { r.U8(); len = r.U8(); if (len == 0) return null; }
-        else throw new NotSupportedException($"parameter type 0x{t:X2} is not supported by this SQL Server stand-in");
+        if (t is not (0x26 or 0x68 or 0x6F)) throw new NotSupportedException($"parameter type 0x{t:X2} is not supported by this SQL Server stand-in");
+        r.U8();
+        int len = r.U8();
+        if (len == 0) return null;
         switch (t)
         {
-            case 0x26: return len switch { 1 => r.U8(), 2 => (short)r.U16(), 4 => r.I32(), _ => r.I64() };
+            case 0x26: return len == 4 ? r.I32() : r.I64();
             case 0x68: return r.U8() != 0 ? 1L : 0L;
-            case 0x6D: return len == 4 ? BitConverter.Int32BitsToSingle(r.I32()) : BitConverter.Int64BitsToDouble(r.I64());
-            case 0x6F: return len == 4 ? Text(Epoch.AddDays(r.U16()).AddMinutes(r.U16()))
-                                       : Text(Epoch.AddDays(r.I32()).AddTicks((long)Math.Round((uint)r.I32() / 0.3) * 10000));
-            case 0x24: return new Guid(r.Bytes(16)).ToString().ToUpperInvariant();
-            default: return len == 4 ? r.I32() / 10000.0 : (((long)r.I32() << 32) | (uint)r.I32()) / 10000.0;
+            default: return Text(Epoch.AddDays(r.I32()).AddTicks((long)Math.Round((uint)r.I32() / 0.3) * 10000));
         }
     }
 }
@@ -241,7 +197,6 @@ sealed class R
     public R(byte[] data) => d = data;
     public int U8() => d[P++];
     public int U16() { int v = d[P] | d[P + 1] << 8; P += 2; return v; }
-    public int U24() { int v = d[P] | d[P + 1] << 8 | d[P + 2] << 16; P += 3; return v; }
     public int I32() { int v = BinaryPrimitives.ReadInt32LittleEndian(d.AsSpan(P)); P += 4; return v; }
     public long I64() { long v = BinaryPrimitives.ReadInt64LittleEndian(d.AsSpan(P)); P += 8; return v; }
     public byte[] Bytes(int n) { var b = d.AsSpan(P, n).ToArray(); P += n; return b; }
