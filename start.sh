@@ -15,16 +15,6 @@ stop() {
     rm -f "$f"
   done
 }
-if [ "$1" = "--stop" ]; then stop; exit 0; fi
-stop
-mkdir -p "$RUN" "$DATA_DIR"
-rm -f "$RUN"/*.log
-
-dotnet build site/Site.csproj -nologo -v q
-dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
-
-dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll 14330 "$DATA_DIR/as3.db" web/App_Data/Schema.sql > "$RUN/sqlserver.log" 2>&1 &
-echo $! > "$RUN/sqlserver.pid"
 # Waits until the check $2 succeeds, for up to 120 s while the process $3 runs; else stops all that was started and fails.
 wait_for() {
   for i in $(seq 1 120); do
@@ -36,6 +26,16 @@ wait_for() {
   stop
   exit 1
 }
+if [ "$1" = "--stop" ]; then stop; exit 0; fi
+stop
+mkdir -p "$RUN" "$DATA_DIR"
+rm -f "$RUN"/*.log
+
+dotnet build site/Site.csproj -nologo -v q
+dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
+
+dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll 14330 "$DATA_DIR/as3.db" web/App_Data/Schema.sql > "$RUN/sqlserver.log" 2>&1 &
+echo $! > "$RUN/sqlserver.pid"
 wait_for "The SQL Server stand-in" 'grep -q listening "$RUN/sqlserver.log"' sqlserver
 
 (cd web && MONO_IOMAP=all exec fastcgi-mono-server4 /applications=/:"$ROOT/web/" /socket=tcp:127.0.0.1:9000 /printlog=true) > "$RUN/fastcgi.log" 2>&1 &
