@@ -193,7 +193,7 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
                             this.Session["EnableLPWASSidebar"] = "true";
                             this.Session["EnableLPWASTabs"] = "true";
 
-                            Response.Redirect("Tools.aspx");
+                            Response.Redirect("Tools.aspx", false);
                         }
                         log.Debug("ChngPwd: Password Changed");
                     }
@@ -215,6 +215,7 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
             catch (Exception eOuter)
             {
                 log.Error("Error in Save: ", eOuter);
+                cnn.Close();
                 lblError.Text = eOuter.Message;
                 lblError.Visible = true;
             }
@@ -351,7 +352,7 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
         {
             if (Session["Username"].ToString() == "") Server.Transfer("Login.aspx?timeout=true");
         }
-        catch (Exception)
+        catch (NullReferenceException)
         {
             Server.Transfer("Login.aspx?timeout=true");
         }
@@ -462,7 +463,7 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
             lblError.Visible = true;
             bValid = false;
         }
-        else if (Value.ToLower().LastIndexOf(lblUsernameTxt.Text.ToLower()) != -1)
+        else if (Value.ToLower().LastIndexOf(lpwebfrontend.user4settings.getFieldByName("Username").AsString.ToLower()) != -1)
         {
             lblError.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 146);
             lblError.Visible = true;
