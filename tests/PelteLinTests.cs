@@ -98,4 +98,24 @@ public class PelteLinObjectsTests
         Assert.False(coll.Contains(c));
         Assert.Equal(new List<string> { "a", "b", "d" }, Stored());
     }
+
+    /// <summary> Keeps the positions that the paging asks to read; its SQL is written for Oracle </summary>
+    private class PartPositions : PelteLinObjects
+    {
+        public readonly List<int> Read = new List<int>();
+        public PartPositions() : base(typeof(PelteLinObject)) { }
+        public override bool readPartFromDB(SJDBProperty dbp, int pos, int cnt) { Read.Add(pos); return true; }
+    }
+
+    [Fact]
+    public void PagingBackReadsThePageReadBefore()
+    {
+        Customers();
+        PartPositions coll = new PartPositions { Listlen = 1 };
+        coll.readCollFromDBasPart(dbp, "select * from tblCustomerInfo", "select count(*) as anz from tblCustomerInfo where Customername like '" + prefix + "%'");
+        coll.loadNextParts(dbp);
+        coll.loadNextParts(dbp);
+        coll.loadPrevParts(dbp);
+        Assert.Equal(new List<int> { 0, 2, 3, 2 }, coll.Read);
+    }
 }

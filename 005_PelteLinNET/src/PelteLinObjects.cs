@@ -596,7 +596,7 @@ namespace PelteLin.NET
 					catch (Exception e)
 					{
                         log.Error("Error in PelteLinObjects::getTotalRecords: " + e.Message, e);
-						totalAtParts = 0;
+						return 0;
 					}
 				}
 				else 
@@ -1062,7 +1062,7 @@ namespace PelteLin.NET
 
 				for (i = 0; i < Count; i++)
 				{
-                    bRanz = bRanz && ((PelteLinObject)this[i]).storeInRecord(dbp);
+                    bRanz = ((PelteLinObject)this[i]).storeInRecord(dbp) && bRanz;
 				}
 
 				fTSstored = DateTime.Now;
@@ -1467,7 +1467,7 @@ namespace PelteLin.NET
 			}
 			try
 			{
-				bRanz = readPartFromDB( dbp, listpos, listlen );
+				bRanz = readPartFromDB( dbp, listpos + 1, listlen );
 			}
 			catch (Exception e)
 			{
