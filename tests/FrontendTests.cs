@@ -63,6 +63,9 @@ public class InfoBoxTests
         Assert.Matches(new Regex("<td>Locked:</td>\\s*<td>Yes</td>"), xml);
         Assert.Contains("<td>EK-1</td>", xml);
         Assert.DoesNotContain("secret note", xml);
+        id = Db.Insert("INSERT INTO tblWASActivation (Projectname, ModuleID, EntryKey, IsLocked, Tries) VALUES ('PRD1', 'MD1', 'EK-2', 0, 0)");
+        new LPWASActivationInfo(Row("tblWASActivation", id)).WriteXMLFile(new LPWebFrontend(dbp, name), dir);
+        Assert.Matches(new Regex("<td>Max. tries:</td>\\s*<td></td>"), File.ReadAllText(dir + "A" + id + ".xml"));
     }
 }
 

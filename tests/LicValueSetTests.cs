@@ -87,4 +87,16 @@ public class LicValueSetTests
         Assert.Equal(Joined(new[] { "$$$PL#$$$", "2", "L2", "$$$PM#$$$", "$$$LK#$$$$", "$$$PC#$$$", "$$$X#$$$" }), Read().getTransportData(1));
         Assert.Equal(0, System.Convert.ToInt32(Db.Scalar("select count(*) from tblLicValueGroup where idxLicValueSet = @p0 and ModuleID = 'MD3'", id)));
     }
+
+    [Fact]
+    public void ReadingASetThatIsNotStoredFails()
+    {
+        Assert.False(new LicValueSet().readAllData(dbp));
+        PelteLinObjects sets = new PelteLinObjects(typeof(LicValueSet));
+        sets.FieldDefs.Tablename = "tblLicValueSet";
+        sets.FieldDefs.addField("idLicValueSet", SWDataFieldDefs.DBTYPE_Int, true);
+        LicValueSet set = new LicValueSet();
+        set.initObject(sets, 0);
+        Assert.False(set.readAllData(dbp));
+    }
 }

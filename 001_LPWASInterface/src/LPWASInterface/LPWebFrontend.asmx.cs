@@ -577,14 +577,12 @@ namespace LPWASInterface
                 sw.WriteLine(@"<td>" + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36) + ":</td>");
 
                 //if no maxtries are set for this licence, get maxtries from the project
-                if (sMaxTries != "")
+                if (sMaxTries != "" || sKeyType == "")
                 {
                     sw.WriteLine(@"<td>" + sMaxTries + "</td>");
                 }
                 else
                 {
-                    // This fallback needs KeyType to be set. An empty sKeyType makes
-                    // Convert.ToInt32 throw FormatException.
                     sw.WriteLine(@"<td>" + lpwebfrontend.getMaxTries(sProjectname, Convert.ToInt32(sKeyType)) + "</td>");
                 }
                 
@@ -928,9 +926,9 @@ namespace LpWeb
             {
                 foreach (LicValuePart licvaluepart in licvalueparts)
                 {
-                    // Parts are stored only after the collection itself was saved. After the first
-                    // failing part, the rest are skipped by short-circuit.
-                    returnvalue = returnvalue && licvaluepart.storeAllData(dbp);
+                    // Parts are stored only after the collection itself was saved. A failing part
+                    // does not keep the rest from being stored.
+                    returnvalue = licvaluepart.storeAllData(dbp) && returnvalue;
                 }
             }
             return returnvalue;

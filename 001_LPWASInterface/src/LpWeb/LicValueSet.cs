@@ -65,11 +65,13 @@ namespace LpWeb
 				else
 				{
 					log.Error("Reading LicValueGroups failed.");
+					ret = false;
 				} // else if read coll
 			} // try
 			catch (Exception e)
 			{
 				log.Error("LicValueSet.readLicValueGroups() failed.", e);
+				ret = false;
 			} // catch
 			return ret;
 		} // readLicValueGroups
@@ -92,8 +94,7 @@ namespace LpWeb
 				ret = true;
 				foreach(LicValueGroup licvalgrp in licvaluegroups)
 				{
-					// Once one group fails, the && skips storing the data of every later group.
-					ret = ret && licvalgrp.storeAllData(dbp);
+					ret = licvalgrp.storeAllData(dbp) && ret;
 				} // foreach licvalusegroup
 			} // else if
 

@@ -474,9 +474,9 @@ namespace LpWeb
 		/// <returns>Errorcode</returns>
 		public int ReadModules()
 		{
-			// ret holds only the last result: a module read later with 0 overwrites an earlier
-			// 3002, and any Product without ProductID sets 3003. Modules are appended without
-			// clearing the list, so a second call adds them again.
+			// ret holds the last failure: a module that fails to read sets 3002, and any Product
+			// without ProductID sets 3003. Modules are appended without clearing the list, so a
+			// second call adds them again.
 			int ret = 0;
 			
 			// XML-doc
@@ -524,7 +524,8 @@ namespace LpWeb
 									// codes with "0" are alright, so ignore this
 									cM = new clModule();
 									// The module is added even when its read failed.
-									ret = cM.readFromNodeList(itemNodes.Item(i).ChildNodes.Item(j).ChildNodes.Item(k));
+									int rc = cM.readFromNodeList(itemNodes.Item(i).ChildNodes.Item(j).ChildNodes.Item(k));
+									if (rc != 0) ret = rc;
 									// projectName carries over, so a Product without ProductName
 									// gets the name of the previous Product.
 									cM.ModuleName = projectName;
