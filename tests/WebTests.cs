@@ -81,7 +81,7 @@ public class WebTests
     {
         string name = Db.Unique("u"), other = Db.Unique("o");
         int id = Db.User(name, "first1");
-        Db.User(other, "other1");
+        int otherId = Db.User(other, "other1");
         browser.Login(name, "first1");
         browser.Get("UserSettings.aspx?idUser=" + id);
         string[] settings = { P + "TextBoxGridItemsCount", "33", P + "DropDownListDateFormat", "MM/DD/YYYY", P + "ddlLanguages", "de", P + "ddlDefaultProject", "Sample Product" };
@@ -93,6 +93,8 @@ public class WebTests
         browser.Post(P + "lbSave", settings);
         Assert.Equal("Die Einstellungen wurden gespeichert.", browser.Text("lblInfo"));
         Assert.Equal("33|MM/DD/YYYY|de|Sample Product", Db.Scalar("select GridRowCount || '|' || DateFormat || '|' || Language || '|' || DefaultProject from tblUser where idUser = @p0", id));
+        browser.Get("UserSettings.aspx?idUser=" + otherId);
+        Assert.Contains("<option selected=\"selected\" value=\"en\">", browser.Html);
 
         browser.Get("UserSettings.aspx?action=manage&idUser=" + id);
         Assert.Equal("33", browser.Value("TextBoxGridItemsCount"));

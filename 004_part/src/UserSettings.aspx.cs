@@ -191,7 +191,7 @@ public partial class UserSettings : System.Web.UI.Page
 				Server.Transfer("Login.aspx?timeout=true");
 			}
 		}
-		catch (Exception) 
+		catch (NullReferenceException) 
 		{
 			Server.Transfer("Login.aspx?timeout=true");
 		}
