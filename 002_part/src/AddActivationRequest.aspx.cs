@@ -59,7 +59,7 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                 }
             }
         }
-        catch (Exception)
+        catch (NullReferenceException)
         {
             Server.Transfer("Login.aspx?timeout=true");
         }
@@ -495,6 +495,8 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
         catch (Exception ex)
         {
             log.Error("Error in AddActReq.RaiseMaxTriesAndSend", ex);
+            lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "unexpected.error");
+            lblError.Visible = true;
         }
     }
 
