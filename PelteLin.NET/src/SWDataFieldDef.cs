@@ -154,8 +154,8 @@ namespace PelteLin.NET
 		  private void  InitBlock()
 		{
 			fFieldtype = 0;
-			// A new field starts with Datatype 13 until a caller sets another type.
-			fDatatype = 13;
+			// A new field is a text column until a caller sets another type.
+			fDatatype = SWDataFieldDefs.DBTYPE_String;
 			fFktType = 0;
 		}
 		
