@@ -394,10 +394,10 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
         ddmbInstCodes.HeaderText        = header;
         ddmbInstCodes.HeaderStyle       = "text-decoration: underline;";
         ddmbInstCodes.TableStyle        = "border: solid 1px #aaaaaa;";
-        ddmbInstCodes.AddColumn("required", "5px", 2, "", "");
-        ddmbInstCodes.AddColumn("type", "20px", 0, "", "");
-        ddmbInstCodes.AddColumn("desc", "150px", 0, "", "");
-        ddmbInstCodes.AddColumn("code", "auto", 1, "margin-right: 2px;", "maxlength=\"8\"");
+        ddmbInstCodes.AddColumn("required", "5px", ddmbColumn.Type_Image, "", "");
+        ddmbInstCodes.AddColumn("type", "20px", ddmbColumn.Type_Label, "", "");
+        ddmbInstCodes.AddColumn("desc", "150px", ddmbColumn.Type_Label, "", "");
+        ddmbInstCodes.AddColumn("code", "auto", ddmbColumn.Type_TextBox, "margin-right: 2px;", "maxlength=\"8\"");
 
         #endregion
 
