@@ -194,7 +194,7 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                 
                 // Activate Module
                 log.Debug("activate module...");
-                LPAdvResult advResult = wsworker.AdvActivateModule(advrequest, Context.Request.UserHostAddress.ToString());
+                LPAdvResult advResult = wsworker.AdvActivateModule(advrequest, Context.Request.UserHostAddress);
                 iAdvRequestReturncode = advResult.Returncode;
                 log.Debug("...returns " + iAdvRequestReturncode);
 
@@ -237,7 +237,7 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                 if (iAdvRequestReturncode == (int)AdvActivationError.NOERROR)
                 {
                     log.Debug("acknowledge...");
-                    iAckReturncode = wsworker.Acknowledge(Context.Request.UserHostAddress.ToString(), advrequest.Ticket, advResult.Ack, true);
+                    iAckReturncode = wsworker.Acknowledge(Context.Request.UserHostAddress, advrequest.Ticket, advResult.Ack, true);
                     log.Debug("...returns " + iAckReturncode);
                     if (iAckReturncode != (int)AdvActivationError.NOERROR)
                     {
@@ -273,13 +273,13 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                 break;
             }
 
-            if (sKeys.GetValue(i).ToString() != "")
+            if (sKeys[i] != "")
             {
                 if (sPlainKeys != "")
                 {
                     sPlainKeys += "<br/>";
                 }
-                sPlainKeys += sKeys.GetValue(i).ToString();
+                sPlainKeys += sKeys[i];
                 iServedKeys++;
             }
         }
@@ -655,8 +655,6 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                 lblError.Text = sReturnString;
                 lblError.Visible = true;
             }
-
-            WebProject project = lpwebfrontend.projects.getProjectByIdOrDesc(ddlProjects.SelectedValue);
 
             ProjectChanged();
 

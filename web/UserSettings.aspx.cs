@@ -171,7 +171,7 @@ public partial class UserSettings : System.Web.UI.Page
 		ddlUsers.Items.Clear();
 		for (int i = 0; i < lpwebfrontend.Users.Count; i++)
 		{
-			ddlUsers.Items.Add(((PelteLinObject)lpwebfrontend.Users[i]).getFieldByName("Username").AsString);
+			ddlUsers.Items.Add(lpwebfrontend.Users[i].getFieldByName("Username").AsString);
 		}
     ddlUsers.SelectedValue = lpwebfrontend.user4settings.getFieldByName("Username").AsString; 
 	}

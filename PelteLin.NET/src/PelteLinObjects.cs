@@ -537,8 +537,8 @@ namespace PelteLin.NET
                         objType = Type.GetType(sObjectname, true);
                     }
                     obj = (PelteLinObject) CreateNewInstance(objType);
-                    ((PelteLinObject)obj).initObject( this, Count );
-                    if (((PelteLinObject)obj).readFromRecord( dbp, ds.ResultSet ) == false)
+                    obj.initObject( this, Count );
+                    if (obj.readFromRecord( dbp, ds.ResultSet ) == false)
                         bRanz2 = true;
 
                     this.Add( obj );
