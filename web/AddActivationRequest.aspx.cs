@@ -160,7 +160,7 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
         int iAdvRequestReturncode;
         int iAckReturncode;
 
-        string checkIsPath = "";
+        string sSQL = "";
         try
         {
             if(CheckInput())
@@ -214,16 +214,16 @@ public partial class AddActivationRequest : System.Web.UI.Page, System.Web.Sessi
                     lblKeys.Text = PrepareKeys(advResult.Keys, lpwebfrontend.projects.getProject(advrequest.Projectname).NumberOfKeysToDisplay);
 
                     // customer information
-                    checkIsPath = "select idWASActivation from tblWASActivation where Projectname = '" + (advrequest.Projectname ?? "").Replace("'", "''") + "' and EntryKey = '" + (advrequest.EntryKey ?? "").Replace("'", "''") + "'";
-                    log.Debug("Search for new activation id with: " + checkIsPath);
-                    int iNewIdActivation = dbp.getInt(checkIsPath, "idWASActivation");
+                    sSQL = "select idWASActivation from tblWASActivation where Projectname = '" + (advrequest.Projectname ?? "").Replace("'", "''") + "' and EntryKey = '" + (advrequest.EntryKey ?? "").Replace("'", "''") + "'";
+                    log.Debug("Search for new activation id with: " + sSQL);
+                    int iNewIdActivation = dbp.getInt(sSQL, "idWASActivation");
                     int iCustomerId;
                     if (!String.IsNullOrEmpty(hfCustomerResult.Value) && int.TryParse(hfCustomerResult.Value, out iCustomerId))
                     {
                         log.Debug("Create mapping to customer: " + tbCustomer.Text + " with id: " + iNewIdActivation);
-                        checkIsPath = "insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (" +
+                        sSQL = "insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (" +
                             iCustomerId + ", " + iNewIdActivation + ")";
-                        dbp.execQuery(checkIsPath);
+                        dbp.execQuery(sSQL);
                     }
                 }
                 // When nothing returned from server

@@ -107,22 +107,22 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
 
             string sSQL;
             SqlConnection cnn;
-            SqlDataAdapter cmd;
+            SqlDataAdapter adapter;
             DataSet ds;
             SqlCommand comm;
 
             string sConnectionStringAS3 = ConfigurationManager.ConnectionStrings["AS3"].ConnectionString;
             sSQL = "SELECT count(*) FROM tblUser WHERE Username=@Username AND Password=@Password";
             cnn = new SqlConnection(sConnectionStringAS3);
-            cmd = new SqlDataAdapter(sSQL, cnn);
-            cmd.SelectCommand.Parameters.AddWithValue("@Username", lpwebfrontend.user4settings.getFieldByName("Username").AsString ?? "");
-            cmd.SelectCommand.Parameters.AddWithValue("@Password", sOldPassword);
+            adapter = new SqlDataAdapter(sSQL, cnn);
+            adapter.SelectCommand.Parameters.AddWithValue("@Username", lpwebfrontend.user4settings.getFieldByName("Username").AsString ?? "");
+            adapter.SelectCommand.Parameters.AddWithValue("@Password", sOldPassword);
             ds = new DataSet();
 
             try
             {
                 cnn.Open();
-                cmd.Fill(ds);
+                adapter.Fill(ds);
                 cnn.Close();
 
                 if (ds.Tables[0].Rows.Count > 0 && Convert.ToInt32(ds.Tables[0].Rows[0][0]) > 0)
