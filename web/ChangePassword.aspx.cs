@@ -55,20 +55,6 @@ public class ChangePassword : System.Web.UI.Page, System.Web.SessionState.IRequi
     private LPWebFrontend lpwebfrontend;
     private bool bManageUser;
 
-    #region SubClasses
-
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)Context.Profile; }
-    }
-
-    protected new ASP.global_asax ApplicationInstance
-    {
-        get { return (ASP.global_asax)Context.ApplicationInstance; }
-    }
-
-    #endregion
-
     new public ASMaster Master
     {
         get

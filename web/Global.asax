@@ -1,1 +1,1 @@
-<%@ Application Language="C#" Inherits="ASP.global_asax" ClassName="BackendApplication" %>
+<%@ Application Language="C#" Inherits="Global" ClassName="BackendApplication" %>

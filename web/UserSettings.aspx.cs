@@ -28,22 +28,6 @@ public partial class UserSettings : System.Web.UI.Page
 	private LPWebFrontend lpwebfrontend;
 	private bool bManageUser;
 
-	protected new System.Web.Profile.DefaultProfile Profile
-	{
-		get
-		{
-			return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
-		}
-	}
-
-	protected new ASP.global_asax ApplicationInstance
-	{
-		get
-		{
-			return ((ASP.global_asax)(this.Context.ApplicationInstance));
-		}
-	}
-
 	private string UserId
 	{
 		get
