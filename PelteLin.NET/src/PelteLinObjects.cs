@@ -115,22 +115,22 @@ namespace PelteLin.NET
 			
 			get
 			{
-                int wosize;
+                int iSize;
                 if (log.IsDebugEnabled)
                 {
                     log.Debug("called PelteLinObjects.getListsize()...");
                 }
 
                 if (this.listsize >= 0)
-                    wosize = this.listsize;
+                    iSize = this.listsize;
                 else
-                    wosize = this.Count;
+                    iSize = this.Count;
                 if (log.IsDebugEnabled)
                 {
-                    log.Debug("leaving PelteLinObjects.getListsize() returning " + wosize);
+                    log.Debug("leaving PelteLinObjects.getListsize() returning " + iSize);
                 }
                 
-                return wosize;
+                return iSize;
 			}
 			
 		}
